@@ -1,0 +1,316 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Security.Permissions;
+using System.Threading.Tasks;
+using Microsoft.Office.Tools;
+using Microsoft.VisualStudio.Tools.Applications.Runtime;
+using JalvoRio.ErrorHandler;
+using PowerPoint = Microsoft.Office.Interop.PowerPoint;
+
+namespace JalvoRio.PowerPointAddIn
+{
+	[PermissionSet(SecurityAction.Demand, Name = "FullTrust"), StartupObjectAttribute(0)]
+	public sealed partial class ThisAddIn : AddInBase
+	{
+		public event EventHandler<PresentingEventArgs> Presenting;
+
+		private AsyncOperation asyncRestart;
+
+		private AutoUpdateManager autoUpdateManager;
+
+		private void Application_SlideSelectionChanged(PowerPoint.SlideRange SlideRange)
+		{
+			try
+			{
+				IntPtr unk = Marshal.GetIUnknownForObject(SlideRange);
+				Adapter.Instance.Remote.SlideSelectionChanged(unk);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_PresentationNewSlide(PowerPoint.Slide slide)
+		{
+			try
+			{
+				IntPtr unk = Marshal.GetIUnknownForObject(slide);
+				Adapter.Instance.Remote.PresentationNewSlide(unk);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void ThisAddIn_Shutdown(object sender, EventArgs e)
+		{
+			try
+			{
+				Trace.TraceInformation("Shutdown - unloading the appdomain");
+				// The remote side is told to shut down before its app domain is unloaded, because
+				// the proxy cannot be used after UnLoad.
+				Adapter.Instance.Remote.Shutdown();
+				Adapter.Instance.UnLoad();
+				// Trace output is flushed before the listeners are closed so the final messages
+				// are written.
+				Trace.Flush();
+				Trace.Close();
+				MessageFilter.Revoke();
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_AfterNewPresentation(PowerPoint.Presentation pres)
+		{
+			try
+			{
+				// The handlers catch and trace every exception so that nothing propagates back
+				// into the host's event dispatch.
+				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.AfterNewPresentation(intPtr);
+				// Releasing here balances the reference taken by GetIUnknownForObject after the
+				// remote call is done.
+				Marshal.Release(intPtr);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_AfterPresentationOpen(PowerPoint.Presentation pres)
+		{
+			try
+			{
+				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.AfterPresentationOpen(intPtr);
+				Marshal.Release(intPtr);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_PresentationOpen(PowerPoint.Presentation pres)
+		{
+			try
+			{
+				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.Open(intPtr);
+				Marshal.Release(intPtr);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_NewPresentation(PowerPoint.Presentation pres)
+		{
+			try
+			{
+				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.NewPresentation(intPtr);
+				Marshal.Release(intPtr);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_ProtectedPresentationOpen(PowerPoint.ProtectedViewWindow Win)
+		{
+			try
+			{
+				IntPtr unk = Marshal.GetIUnknownForObject(Win.Presentation);
+				Adapter.Instance.Remote.Open(unk);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_PresentationBeforeSave(PowerPoint.Presentation Pres, ref bool Cancel)
+		{
+			try
+			{
+				// Cancel is never set, so a failure here does not stop the save.
+				IntPtr intPtr = Marshal.GetIUnknownForObject(Pres);
+				Adapter.Instance.Remote.Save(intPtr);
+				Marshal.Release(intPtr);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_PresentationClose(PowerPoint.Presentation pres)
+		{
+			try
+			{
+				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.PresentationClose(intPtr);
+				Marshal.Release(intPtr);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_PresentationCloseFinal(PowerPoint.Presentation pres)
+		{
+			try
+			{
+				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.PresentationCloseFinal(intPtr);
+				Marshal.Release(intPtr);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_SlideShowBegin(PowerPoint.SlideShowWindow wn)
+		{
+			try
+			{
+				Presenting(this, new PresentingEventArgs
+				{
+					Presenting = true
+				});
+				IntPtr intPtr = Marshal.GetIUnknownForObject(wn);
+				Adapter.Instance.Remote.Begin(intPtr);
+				Marshal.Release(intPtr);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_SlideShowEnd(PowerPoint.Presentation pres)
+		{
+			try
+			{
+				Presenting(this, new PresentingEventArgs
+				{
+					Presenting = false
+				});
+				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
+				// The second argument is always false on this path.
+				Adapter.Instance.Remote.End(intPtr, false);
+				Marshal.Release(intPtr);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void Application_SlideShowNextSlide(PowerPoint.SlideShowWindow wn)
+		{
+			try
+			{
+				IntPtr intPtr = Marshal.GetIUnknownForObject(wn);
+				Adapter.Instance.Remote.Next(intPtr);
+				Marshal.Release(intPtr);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void setupAdaptee()
+		{
+			Trace.TraceInformation("Setup adaptee");
+			IntPtr intPtr = Marshal.GetIUnknownForObject(Globals.ThisAddIn.Application);
+			IntPtr intPtr2 = Marshal.GetIUnknownForObject(this);
+			IntPtr intPtr3 = Marshal.GetIUnknownForObject(Ribbon.Instance);
+			// The order is Setup, then proxy settings, then Startup. The component gets its host
+			// references and network settings before it starts working with the application.
+			Adapter.Instance.Remote.Setup(intPtr2, intPtr3);
+			Adapter.Instance.Remote.SetProxy(Properties.Settings.Default.proxy_host, Properties.Settings.Default.proxy_port, Properties.Settings.Default.proxy_username, Properties.Settings.Default.proxy_password);
+			Adapter.Instance.Remote.Startup(intPtr);
+			// GetIUnknownForObject added a reference to each pointer. These releases balance those
+			// references once the remote calls have returned.
+			Marshal.Release(intPtr);
+			Marshal.Release(intPtr2);
+			Marshal.Release(intPtr3);
+		}
+
+		private void ReloadBinaries(object o, EventArgs a)
+		{
+			Trace.TraceInformation("Reload assembly directory");
+			Adapter.Instance.Remote.RecomposeAdaptee();
+			// Post runs the callback through the synchronization context captured by asyncRestart,
+			// not on the thread that raised the reload event.
+			asyncRestart.Post(delegate (object oArg)
+			{
+				CheckAdapterState();
+			}, EventArgs.Empty);
+		}
+
+		public void CheckAdapterState()
+		{
+			// Nothing is set up and the update button stays unchanged until the reloaded component
+			// reports that an adaptee is present.
+			if (Adapter.Instance.Remote.hasAdaptee)
+			{
+				setupAdaptee();
+				// Ribbon failures are swallowed so that a completed setup is not reported as
+				// failed.
+				try
+				{
+					Ribbon.Instance.Set("#update.visible", true);
+					Ribbon.Instance.Set("#update.enabled", true);
+					Ribbon.Instance.Set("#update.label", "Update");
+				}
+				catch
+				{
+				}
+			}
+		}
+
+		protected override Microsoft.Office.Core.IRibbonExtensibility CreateRibbonExtensibilityObject()
+		{
+			// The same Ribbon singleton is handed to the remote component in setupAdaptee.
+			return Ribbon.Instance;
+		}
+
+		private void InternalStartup()
+		{
+			// Startup and Shutdown are wired here because FinishInitialization calls
+			// InternalStartup before OnStartup.
+			base.Startup += new EventHandler(ThisAddIn_Startup);
+			base.Shutdown += new EventHandler(ThisAddIn_Shutdown);
+		}
+
+		private static void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs ex)
+		{
+			// Marking the exception observed keeps .NET 4.0 from escalating it to a process crash
+			// when the faulted task is finalized.
+			ex.SetObserved();
+			// Each inner exception of the aggregate is reported on its own, so one faulted task
+			// can produce several reports.
+			ex.Exception.InnerExceptions.ToList().ForEach(delegate (Exception innerEx)
+			{
+				GardaTro.HandleUnexpectedException(innerEx, null);
+			});
+		}
+	}
+}
