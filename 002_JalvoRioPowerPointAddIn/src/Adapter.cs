@@ -16,6 +16,11 @@ namespace JalvoRio.PowerPointAddIn
 
     public JalvoRio.Interface.AdapterShim Remote { get; set; }
 
+    /// <summary>
+    /// The folder the adaptee is loaded from; empty when none was found.
+    /// </summary>
+    public String InstallPath { get; private set; }
+
     private static AppDomain domain;
     private static readonly String debugPathFlag = "/bririria_path=";
     private static readonly String subKey = "Software\\JalvoRio";
@@ -46,9 +51,7 @@ namespace JalvoRio.PowerPointAddIn
       String[] args = Environment.GetCommandLineArgs();
       for (int i = 0; i < args.Length; i++) {
         if (args[i].StartsWith(debugPathFlag)) {
-          // Only the text between the first and second '=' is kept, so a path that contains '=' is
-          // cut at that point.
-          addOnPath = args[i].Split('=')[1];
+          addOnPath = args[i].Substring(debugPathFlag.Length);
           break;
         }
       }
@@ -105,6 +108,7 @@ namespace JalvoRio.PowerPointAddIn
     public void Load ()
     {
       String dLL = findAdaptee ();
+      InstallPath = dLL;
       loadAdaptee (dLL, "JalvoRio.PowerPointAdaptee.dll.config");
 
       System.Diagnostics.Trace.Close ();

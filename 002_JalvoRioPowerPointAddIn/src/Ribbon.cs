@@ -288,6 +288,8 @@ namespace JalvoRio.PowerPointAddIn
         Trace.TraceError("Error");
       }
       Trace.TraceError(args.Message);
+      // An error rejects the ribbon: Validate hands it on to validRibbonXml's catch.
+      if (args.Severity == System.Xml.Schema.XmlSeverityType.Error) { throw args.Exception; }
     }
 
     /// <summary>

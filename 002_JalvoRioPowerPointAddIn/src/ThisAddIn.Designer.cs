@@ -16,6 +16,12 @@ namespace JalvoRio.PowerPointAddIn
         [GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
         internal Microsoft.Office.Interop.PowerPoint.Application Application;
 
+        [DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        public ThisAddIn(Factory factory, System.IServiceProvider serviceProvider) : base(factory, serviceProvider, "AddIn", "ThisAddIn")
+        {
+            Globals.Factory = factory;
+        }
+
         [GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0"), EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode]
         protected override void Initialize()
         {
@@ -127,5 +133,17 @@ namespace JalvoRio.PowerPointAddIn
 		private object missing;
 
 		internal Microsoft.Office.Tools.CustomTaskPaneCollection CustomTaskPanes;
+    }
+
+    [DebuggerNonUserCode, GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+    internal sealed partial class Globals
+    {
+        private Globals()
+        {
+        }
+
+        internal static ThisAddIn ThisAddIn { get; set; }
+
+        internal static Factory Factory { get; set; }
     }
 }

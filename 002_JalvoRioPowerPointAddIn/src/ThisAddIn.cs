@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
@@ -21,6 +22,8 @@ namespace JalvoRio.PowerPointAddIn
 
 		private AutoUpdateManager autoUpdateManager;
 
+		private FileSystemWatcher binariesWatcher;
+
 		private void Application_SlideSelectionChanged(PowerPoint.SlideRange SlideRange)
 		{
 			try
@@ -40,6 +43,43 @@ namespace JalvoRio.PowerPointAddIn
 			{
 				IntPtr unk = Marshal.GetIUnknownForObject(slide);
 				Adapter.Instance.Remote.PresentationNewSlide(unk);
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError(ex.Message);
+			}
+		}
+
+		private void ThisAddIn_Startup(object sender, EventArgs e)
+		{
+			try
+			{
+				Application.SlideSelectionChanged += Application_SlideSelectionChanged;
+				Application.PresentationNewSlide += Application_PresentationNewSlide;
+				Application.AfterNewPresentation += Application_AfterNewPresentation;
+				Application.AfterPresentationOpen += Application_AfterPresentationOpen;
+				Application.PresentationOpen += Application_PresentationOpen;
+				Application.NewPresentation += Application_NewPresentation;
+				Application.ProtectedViewWindowOpen += Application_ProtectedPresentationOpen;
+				Application.PresentationBeforeSave += Application_PresentationBeforeSave;
+				Application.PresentationClose += Application_PresentationClose;
+				Application.PresentationCloseFinal += Application_PresentationCloseFinal;
+				Application.SlideShowBegin += Application_SlideShowBegin;
+				Application.SlideShowEnd += Application_SlideShowEnd;
+				Application.SlideShowNextSlide += Application_SlideShowNextSlide;
+
+				autoUpdateManager = new AutoUpdateManager();
+				Presenting += autoUpdateManager.Presenting;
+				asyncRestart = AsyncOperationManager.CreateOperation(null);
+				TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
+
+				// Changed binaries in the folder the adaptee was loaded from are recomposed.
+				binariesWatcher = new FileSystemWatcher(Adapter.Instance.InstallPath);
+				binariesWatcher.Changed += ReloadBinaries;
+				binariesWatcher.Created += ReloadBinaries;
+				binariesWatcher.EnableRaisingEvents = true;
+				CheckAdapterState();
+				MessageFilter.Register();
 			}
 			catch (Exception ex)
 			{
