@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
 using JalvoRio.PowerPointAddIn;
 using JalvoRio.PowerPointAddIn.Properties;
@@ -97,6 +98,28 @@ namespace JalvoRio.Tests
         "SlideSelectionChanged", "PresentationNewSlide", "Next", "Save", "PresentationClose", "PresentationCloseFinal" },
         RecordingAdaptee.Calls);
       Assert.False(cancel);
+    }
+
+    [Fact]
+    public void TheWiringStandsWhenTheAdapterStepsFail()
+    {
+      Adapter adapter = RecordingAdaptee.LoadedAdapter();
+      PropertyInfo installPath = typeof(Adapter).GetProperty("InstallPath");
+      installPath.SetValue(adapter, "");
+      Application application = new Application();
+      ThisAddIn addIn;
+      try {
+        addIn = start(application);
+      } finally {
+        installPath.SetValue(adapter, AppDomain.CurrentDomain.BaseDirectory);
+      }
+      List<bool> presenting = new List<bool>();
+      addIn.Presenting += (sender, e) => presenting.Add(e.Presenting);
+
+      application.RaiseSlideShowBegin(new SlideShowWindow());
+
+      Assert.DoesNotContain("Setup", RecordingAdaptee.Calls);
+      Assert.Equal(new[] { true }, presenting);
     }
 
     [Fact]
