@@ -11,7 +11,7 @@ namespace JalvoRio.Tests
     public void HandsCallsToTheAdapteeOfTheFolder()
     {
       AdapterShim shim = new AdapterShim();
-      shim.LoadAssembly(AppDomain.CurrentDomain.BaseDirectory);
+      shim.LoadAssembly(RecordingAdaptee.InstallFolder());
       RecordingAdaptee.Calls.Clear();
 
       Assert.True(shim.hasAdaptee);

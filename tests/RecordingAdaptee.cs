@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using JalvoRio.Interface;
@@ -42,17 +43,29 @@ namespace JalvoRio.Tests
     public void End(IntPtr presentation, bool closing) { record("End " + closing, presentation); }
 
     /// <summary>
+    /// An install folder that holds this assembly, and so this adaptee.
+    /// </summary>
+    public static String InstallFolder()
+    {
+      String folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+      Directory.CreateDirectory(folder);
+      File.Copy(typeof(RecordingAdaptee).Assembly.Location, Path.Combine(folder, "JalvoRio.Tests.dll"));
+      return folder;
+    }
+
+    /// <summary>
     /// Stands in for Adapter's own load, which Mono can't run (NOTES.md): an Adapter whose shim has
-    /// loaded this folder, the way Adapter.loadAdaptee leaves it.
+    /// loaded an install folder, the way Adapter.loadAdaptee leaves it.
     /// </summary>
     public static Adapter LoadedAdapter()
     {
       FieldInfo instance = typeof(Adapter).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
       if (instance.GetValue(null) == null) {
         Adapter adapter = (Adapter)FormatterServices.GetUninitializedObject(typeof(Adapter));
-        typeof(Adapter).GetProperty("InstallPath").SetValue(adapter, AppDomain.CurrentDomain.BaseDirectory);
+        String folder = InstallFolder();
+        typeof(Adapter).GetProperty("InstallPath").SetValue(adapter, folder);
         adapter.Remote = new AdapterShim();
-        adapter.Remote.LoadAssembly(AppDomain.CurrentDomain.BaseDirectory);
+        adapter.Remote.LoadAssembly(folder);
         instance.SetValue(null, adapter);
       }
       Calls.Clear();

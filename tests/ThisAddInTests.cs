@@ -105,13 +105,14 @@ namespace JalvoRio.Tests
     {
       Adapter adapter = RecordingAdaptee.LoadedAdapter();
       PropertyInfo installPath = typeof(Adapter).GetProperty("InstallPath");
+      String folder = adapter.InstallPath;
       installPath.SetValue(adapter, "");
       Application application = new Application();
       ThisAddIn addIn;
       try {
         addIn = start(application);
       } finally {
-        installPath.SetValue(adapter, AppDomain.CurrentDomain.BaseDirectory);
+        installPath.SetValue(adapter, folder);
       }
       List<bool> presenting = new List<bool>();
       addIn.Presenting += (sender, e) => presenting.Add(e.Presenting);

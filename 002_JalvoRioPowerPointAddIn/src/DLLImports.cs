@@ -4,7 +4,8 @@ using System.Runtime.InteropServices;
 namespace JalvoRio.PowerPointAddIn
 {
   /// <summary>
-  /// P/Invoke declarations for the GDI calls that DPIAwareness uses to read the desktop DPI.
+  /// P/Invoke declarations for the GDI calls that DPIAwareness uses to read the desktop DPI, and for
+  /// the window calls of the browser's FocusableWindow.
   /// </summary>
   class DLLImports
   {
@@ -24,6 +25,18 @@ namespace JalvoRio.PowerPointAddIn
     /// </summary>
     [DllImport("gdi32.dll", ExactSpelling=true, CharSet=CharSet.Auto)]
     public static extern int GetDeviceCaps(IntPtr hdc, int nIndex);
+
+    [DllImport("user32.dll", EntryPoint="GetWindowLong")]
+    public static extern int GetWindowLongPtr32(IntPtr hWnd, int nIndex);
+
+    [DllImport("user32.dll", EntryPoint="SetWindowLong")]
+    public static extern int SetWindowLongPtr32(IntPtr hWnd, int nIndex, int dwNewLong);
+
+    [DllImport("user32.dll")]
+    public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, int uFlags);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr SetFocus(IntPtr hWnd);
 
     //See here: http://www.pinvoke.net/default.aspx/gdi32.GetDeviceCaps
     public enum DeviceCap {

@@ -13,6 +13,7 @@ using CefSharp;
 using CefSharp.Wpf;
 using JalvoRio.WCFContracts;
 using JalvoRio.Shared.UrlUtilities;
+using JalvoRio.PowerPointAddIn;
 
 namespace JalvoRio.Browsers
 {
@@ -811,6 +812,7 @@ namespace JalvoRio.Browsers
                     // the slideshow so slide keys keep working.
                     DLLImports.SetWindowPos(helper.EnsureHandle(), System.IntPtr.Zero, (int)this.Location.X, (int)this.Location.Y, (int)this.Location.Width, (int)this.Location.Height, SWP_SHOWWINDOW);
                     DLLImports.SetFocus(new System.IntPtr(this.SlideshowHwnd));
+                    this.hookKeyboardEvents(true);
 
                     Trace.TraceInformation("Moving Poll on screen");
                 }));
