@@ -9,7 +9,7 @@ namespace JalvoRio.Tests
 {
   public class RibbonTests
   {
-    private class Control : IRibbonControl
+    internal class Control : IRibbonControl
     {
       public Control(String id) { Id = id; }
       public String Id { get; private set; }

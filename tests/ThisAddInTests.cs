@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Threading;
 using JalvoRio.PowerPointAddIn;
 using JalvoRio.PowerPointAddIn.Properties;
-using Microsoft.Office.Core;
 using Microsoft.Office.Interop.PowerPoint;
 using Microsoft.Office.Tools;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
@@ -19,12 +18,6 @@ namespace JalvoRio.Tests
       private readonly Application application;
       public HostServices(Application application) { this.application = application; }
       public object GetService(Type serviceType) { return serviceType == typeof(Application) ? application : null; }
-    }
-
-    private class Control : IRibbonControl
-    {
-      public Control(String id) { Id = id; }
-      public String Id { get; private set; }
     }
 
     /// <summary>Starts the add-in the way VSTO does, as the host example does.</summary>
@@ -68,9 +61,9 @@ namespace JalvoRio.Tests
       start(new Application());
 
       Assert.Equal(new[] { "Setup", "SetProxy proxy:3128", "Startup" }, RecordingAdaptee.Calls);
-      Assert.True(Ribbon.Instance.GetVisible(new Control("update")));
-      Assert.True(Ribbon.Instance.GetEnabled(new Control("update")));
-      Assert.Equal("Update", Ribbon.Instance.GetLabel(new Control("update")));
+      Assert.True(Ribbon.Instance.GetVisible(new RibbonTests.Control("update")));
+      Assert.True(Ribbon.Instance.GetEnabled(new RibbonTests.Control("update")));
+      Assert.Equal("Update", Ribbon.Instance.GetLabel(new RibbonTests.Control("update")));
     }
 
     [Fact]
