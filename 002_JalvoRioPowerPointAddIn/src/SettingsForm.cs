@@ -22,6 +22,7 @@ namespace JalvoRio.PowerPointAddIn
       MaximizeBox = false;
       MinimizeBox = false;
       AutoSize = true;
+      AutoSizeMode = AutoSizeMode.GrowAndShrink;
 
       Settings settings = Settings.Default;
       proxyHost.Text = settings.proxy_host;
@@ -35,7 +36,7 @@ namespace JalvoRio.PowerPointAddIn
       AcceptButton = ok;
       CancelButton = cancel;
 
-      TableLayoutPanel layout = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill };
+      TableLayoutPanel layout = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
       layout.Controls.Add(new Label { Text = "Proxy host", AutoSize = true });
       layout.Controls.Add(proxyHost);
       layout.Controls.Add(new Label { Text = "Proxy port", AutoSize = true });
