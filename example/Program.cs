@@ -80,6 +80,9 @@ namespace JalvoRio.HostExample
         }
       }
 
+      // PowerPoint stays open while the user works, so the add-in's update check can finish.
+      host("PowerPoint stays open for three seconds", () => System.Threading.Thread.Sleep(3000));
+
       Presentation presentation = new Presentation();
       SlideShowWindow window = new SlideShowWindow();
       host("A presentation opens", () => {

@@ -13,7 +13,6 @@ namespace JalvoRio.Tests
     [InlineData(0, "proxy.test")]
     public void HandsTheProxyToTheUpdaterWithThePortOnlyWhenPositive(int port, string expected)
     {
-      Settings.Default.appcast_url = "http://localhost:9/appcast.xml";
       Settings.Default.proxy_host = "proxy.test";
       Settings.Default.proxy_port = port;
 

@@ -23,7 +23,6 @@ namespace JalvoRio.Tests
     /// <summary>Starts the add-in the way VSTO does, as the host example does.</summary>
     private static ThisAddIn start(Application application)
     {
-      Settings.Default.appcast_url = "http://localhost:9/appcast.xml";
       Settings.Default.proxy_host = "proxy";
       Settings.Default.proxy_port = 3128;
       RecordingAdaptee.LoadedAdapter();

@@ -1,8 +1,9 @@
 namespace JalvoRio.PowerPointAddIn.Properties
 {
   /// <summary>
-  /// The add-in's user settings: the proxy the updater and the adaptee use, and where and how often
-  /// updates are checked (update_interval in seconds).
+  /// The add-in's settings: the proxy the updater and the adaptee use (user-scoped, saved by
+  /// SettingsForm), and where and how often updates are checked (application-scoped, read only;
+  /// update_interval in seconds).
   /// </summary>
   internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
   {
@@ -26,16 +27,16 @@ namespace JalvoRio.PowerPointAddIn.Properties
     [global::System.Configuration.DefaultSettingValueAttribute("")]
     public string proxy_password { get { return ((string)(this["proxy_password"])); } set { this["proxy_password"] = value; } }
 
-    [global::System.Configuration.UserScopedSettingAttribute()]
+    [global::System.Configuration.ApplicationScopedSettingAttribute()]
     [global::System.Configuration.DefaultSettingValueAttribute("https://updates.jalvorio.example/appcast.xml")]
-    public string appcast_url { get { return ((string)(this["appcast_url"])); } set { this["appcast_url"] = value; } }
+    public string appcast_url { get { return ((string)(this["appcast_url"])); } }
 
-    [global::System.Configuration.UserScopedSettingAttribute()]
+    [global::System.Configuration.ApplicationScopedSettingAttribute()]
     [global::System.Configuration.DefaultSettingValueAttribute("60")]
-    public double update_interval { get { return ((double)(this["update_interval"])); } set { this["update_interval"] = value; } }
+    public double update_interval { get { return ((double)(this["update_interval"])); } }
 
-    [global::System.Configuration.UserScopedSettingAttribute()]
+    [global::System.Configuration.ApplicationScopedSettingAttribute()]
     [global::System.Configuration.DefaultSettingValueAttribute("60")]
-    public double max_update_interval { get { return ((double)(this["max_update_interval"])); } set { this["max_update_interval"] = value; } }
+    public double max_update_interval { get { return ((double)(this["max_update_interval"])); } }
   }
 }
