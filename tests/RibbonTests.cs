@@ -93,6 +93,9 @@ namespace JalvoRio.Tests
 
       RecordingAdaptee.Ribbon = ribbonXml.Replace("<button id='update'", "<slider id='update'");
       Assert.Equal("", Ribbon.Instance.GetCustomUI("Microsoft.PowerPoint.Presentation"));
+
+      RecordingAdaptee.Ribbon = ribbonXml.Substring(0, 40);
+      Assert.Equal("", Ribbon.Instance.GetCustomUI("Microsoft.PowerPoint.Presentation"));
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using JalvoRio.PowerPointAddIn;
 using JalvoRio.PowerPointAddIn.Properties;
@@ -72,6 +73,8 @@ namespace JalvoRio.Tests
       start(application);
       RecordingAdaptee.Calls.Clear();
       Presentation presentation = new Presentation();
+      SlideRange range = new SlideRange();
+      Slide slide = new Slide();
       bool cancel = false;
 
       application.RaisePresentationOpen(presentation);
@@ -79,8 +82,8 @@ namespace JalvoRio.Tests
       application.RaiseNewPresentation(presentation);
       application.RaiseAfterNewPresentation(presentation);
       application.RaiseProtectedViewWindowOpen(new ProtectedViewWindow { Presentation = presentation });
-      application.RaiseSlideSelectionChanged(new SlideRange());
-      application.RaisePresentationNewSlide(new Slide());
+      application.RaiseSlideSelectionChanged(range);
+      application.RaisePresentationNewSlide(slide);
       application.RaiseSlideShowNextSlide(new SlideShowWindow());
       application.RaisePresentationBeforeSave(presentation, ref cancel);
       application.RaisePresentationClose(presentation);
@@ -90,6 +93,10 @@ namespace JalvoRio.Tests
         "SlideSelectionChanged", "PresentationNewSlide", "Next", "Save", "PresentationClose", "PresentationCloseFinal" },
         RecordingAdaptee.Calls);
       Assert.False(cancel);
+      // Each handler releases the reference it took for the adaptee: one more release leaves none.
+      foreach (object handed in new object[] { presentation, range, slide }) {
+        Assert.Equal(0, Marshal.Release(Marshal.GetIUnknownForObject(handed)));
+      }
     }
 
     [Fact]

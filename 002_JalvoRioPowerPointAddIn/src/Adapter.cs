@@ -38,13 +38,14 @@ namespace JalvoRio.PowerPointAddIn
       RegistryKey regSubKey = (RegistryKey)registry.OpenSubKey(subKey, false);
       String addOnPath = "";
       if (regSubKey != null) {
-        addOnPath = (String) regSubKey.GetValue(installDirKey); }
+        addOnPath = (String) regSubKey.GetValue(installDirKey); regSubKey.Close(); }
 
       registry = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
       regSubKey = (RegistryKey) registry.OpenSubKey(subKey, false);
       if (regSubKey != null) {
         String adapterPath = (String)regSubKey.GetValue(installDirKey);
         addOnPath = !String.IsNullOrEmpty(adapterPath) ? adapterPath : addOnPath;
+        regSubKey.Close();
       }
 
       // To debug our add-in by itself, we can add a command line parameter specifying the path of the adaptee add-in

@@ -68,15 +68,15 @@ namespace JalvoRio.PowerPointAddIn
 
     /// <summary>
     /// Runs on a timer thread. nextCheck cycles through 0 to max-1, and an install is attempted
-    /// only when it equals currentUpdateInterval. While presenting, currentUpdateInterval doubles
-    /// (1, 2, 4, 8...) until it is no longer below max_update_interval.
+    /// only when it equals currentUpdateInterval modulo max. While presenting, currentUpdateInterval
+    /// doubles (1, 2, 4, 8...) until it is no longer below max_update_interval.
     /// </summary>
     private void checkUpdateStatus(object o)
     {
       int maxUpdateInterval = (int)Settings.Default.max_update_interval;
       // Policy and user settings are re-read on each tick, so registry changes apply without a
       // restart.
-      if (updateReady && allowAutoUpdates() && !forceDisableUpdates() && currentUpdateInterval == nextCheck)
+      if (updateReady && allowAutoUpdates() && !forceDisableUpdates() && currentUpdateInterval % maxUpdateInterval == nextCheck)
       {
         if (presenting)
         {
@@ -98,7 +98,7 @@ namespace JalvoRio.PowerPointAddIn
             return;
           }
           Trace.TraceInformation("Starting autoupdate");
-          Adapter.Instance.Remote.Shutdown();
+          if (Adapter.Instance.Remote != null) { Adapter.Instance.Remote.Shutdown(); }
           AutoUpdaterDotNET.AutoUpdater.Instance().AutoStartUpdate();
           updateReady = false;
         }

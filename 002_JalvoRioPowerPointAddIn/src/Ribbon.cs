@@ -77,6 +77,7 @@ namespace JalvoRio.PowerPointAddIn
             // A missing AutoUpdate value (-1) means the user has not chosen yet, so the dialog
             // below asks.
             autoUpdateNotSet = ((int)subKey.GetValue("AutoUpdate", -1)) == -1;
+            subKey.Close();
           }
 
           // The button is disabled before the work starts so that repeated clicks have no effect.
@@ -247,16 +248,16 @@ namespace JalvoRio.PowerPointAddIn
     /// </summary>
     private Boolean validRibbonXml(String ribbonXml)
     {
-      XmlDocument xmlDocument = new XmlDocument();
-      xmlDocument.LoadXml(ribbonXml);
-
-      System.Xml.Schema.XmlSchemaSet xmlSchemaSet = new System.Xml.Schema.XmlSchemaSet();
-
-      xmlSchemaSet.Add("http://schemas.microsoft.com/office/2006/01/customui", XmlReader.Create(new StringReader(JalvoRio.PowerPointAddIn.Properties.Resources.customui12)));
-      xmlDocument.Schemas = xmlSchemaSet;
-
       try
       {
+        XmlDocument xmlDocument = new XmlDocument();
+        xmlDocument.LoadXml(ribbonXml);
+
+        System.Xml.Schema.XmlSchemaSet xmlSchemaSet = new System.Xml.Schema.XmlSchemaSet();
+
+        xmlSchemaSet.Add("http://schemas.microsoft.com/office/2006/01/customui", XmlReader.Create(new StringReader(JalvoRio.PowerPointAddIn.Properties.Resources.customui12)));
+        xmlDocument.Schemas = xmlSchemaSet;
+
         xmlDocument.Validate(new System.Xml.Schema.ValidationEventHandler(ValidationEventHandler));
       }
       catch (XmlException xmlEx)

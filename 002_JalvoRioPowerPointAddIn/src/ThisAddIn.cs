@@ -30,6 +30,7 @@ namespace JalvoRio.PowerPointAddIn
 			{
 				IntPtr unk = Marshal.GetIUnknownForObject(SlideRange);
 				Adapter.Instance.Remote.SlideSelectionChanged(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -43,6 +44,7 @@ namespace JalvoRio.PowerPointAddIn
 			{
 				IntPtr unk = Marshal.GetIUnknownForObject(slide);
 				Adapter.Instance.Remote.PresentationNewSlide(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -174,6 +176,7 @@ namespace JalvoRio.PowerPointAddIn
 			{
 				IntPtr unk = Marshal.GetIUnknownForObject(Win.Presentation);
 				Adapter.Instance.Remote.Open(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -296,6 +299,10 @@ namespace JalvoRio.PowerPointAddIn
 		private void ReloadBinaries(object o, EventArgs a)
 		{
 			Trace.TraceInformation("Reload assembly directory");
+			if (Adapter.Instance.Remote == null)
+			{
+				return;
+			}
 			Adapter.Instance.Remote.RecomposeAdaptee();
 			// Post runs the callback through the synchronization context captured by asyncRestart,
 			// not on the thread that raised the reload event.
