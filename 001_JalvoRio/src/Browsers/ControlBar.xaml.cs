@@ -115,9 +115,13 @@ namespace JalvoRio.Browsers
             {
                 bmp = Properties.Resources.insecureConnection;
             }
-            // Copies the resource bitmap before conversion, so the shared resource instance is not
-            // saved to a stream directly.
-            this.SecurityButton.Source = this.convertBitmap(new Bitmap(bmp));
+            // Copies the resource bitmap before conversion; both are released once the image is in
+            // its stream.
+            using (bmp)
+            using (Bitmap copy = new Bitmap(bmp))
+            {
+                this.SecurityButton.Source = this.convertBitmap(copy);
+            }
         }
     }
 }

@@ -91,8 +91,8 @@ namespace JalvoRio.Browsers
         private const int middleHeight = 50;
 
         /// <summary>
-        /// -1 means not yet measured; animateMiddle records the browser's height once, before the
-        /// first shrink, and every storyboard sizes from it.
+        /// -1 means not yet measured; animateMiddle or animateOff records the browser's height once,
+        /// before the first shrink, and every storyboard sizes from it.
         /// </summary>
         private double originalBrowserHeight = -1;
 
@@ -435,7 +435,7 @@ namespace JalvoRio.Browsers
             if (url.StartsWith("https://api.presenter.example"))
             {
                 // Beware, hack
-                url = HttpUtility.UrlDecode(HttpUtility.ParseQueryString(new Uri(url).Query)["url"]);
+                url = HttpUtility.ParseQueryString(new Uri(url).Query)["url"];
             }
             return url;
         }
@@ -566,6 +566,10 @@ namespace JalvoRio.Browsers
         {
             Trace.TraceInformation("Animating control panel to off.");
             this.removeEventListeners();
+            if (originalBrowserHeight == -1)
+            {
+                originalBrowserHeight = webControl.ActualHeight;
+            }
             if (sbAnimateOff == null)
             {
                 sbAnimateOff = new Storyboard();
