@@ -15,13 +15,13 @@ namespace JalvoRio.PowerPointAddIn {
     /// </summary>
     public static void Register() {
       MessageFilter filter = new MessageFilter();
-      IOleMessageFilter null0 = null;
-      CoRegisterMessageFilter(filter, out null0);
+      IOleMessageFilter oldFilter = null;
+      CoRegisterMessageFilter(filter, out oldFilter);
     }
 
     public static void Revoke() {
-      IOleMessageFilter null0 = null;
-      CoRegisterMessageFilter(null, out null0);
+      IOleMessageFilter oldFilter = null;
+      CoRegisterMessageFilter(null, out oldFilter);
     }
 
     #region IOleMessageFilter Members

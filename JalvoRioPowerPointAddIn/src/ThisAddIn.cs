@@ -116,11 +116,11 @@ namespace JalvoRio.PowerPointAddIn
 			{
 				// The handlers catch and trace every exception so that nothing propagates back
 				// into the host's event dispatch.
-				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
-				Adapter.Instance.Remote.AfterNewPresentation(intPtr);
+				IntPtr unk = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.AfterNewPresentation(unk);
 				// Releasing here balances the reference taken by GetIUnknownForObject after the
 				// remote call is done.
-				Marshal.Release(intPtr);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -132,9 +132,9 @@ namespace JalvoRio.PowerPointAddIn
 		{
 			try
 			{
-				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
-				Adapter.Instance.Remote.AfterPresentationOpen(intPtr);
-				Marshal.Release(intPtr);
+				IntPtr unk = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.AfterPresentationOpen(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -146,9 +146,9 @@ namespace JalvoRio.PowerPointAddIn
 		{
 			try
 			{
-				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
-				Adapter.Instance.Remote.Open(intPtr);
-				Marshal.Release(intPtr);
+				IntPtr unk = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.Open(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -160,9 +160,9 @@ namespace JalvoRio.PowerPointAddIn
 		{
 			try
 			{
-				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
-				Adapter.Instance.Remote.NewPresentation(intPtr);
-				Marshal.Release(intPtr);
+				IntPtr unk = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.NewPresentation(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -189,9 +189,9 @@ namespace JalvoRio.PowerPointAddIn
 			try
 			{
 				// Cancel is never set, so a failure here does not stop the save.
-				IntPtr intPtr = Marshal.GetIUnknownForObject(Pres);
-				Adapter.Instance.Remote.Save(intPtr);
-				Marshal.Release(intPtr);
+				IntPtr unk = Marshal.GetIUnknownForObject(Pres);
+				Adapter.Instance.Remote.Save(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -203,9 +203,9 @@ namespace JalvoRio.PowerPointAddIn
 		{
 			try
 			{
-				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
-				Adapter.Instance.Remote.PresentationClose(intPtr);
-				Marshal.Release(intPtr);
+				IntPtr unk = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.PresentationClose(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -217,9 +217,9 @@ namespace JalvoRio.PowerPointAddIn
 		{
 			try
 			{
-				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
-				Adapter.Instance.Remote.PresentationCloseFinal(intPtr);
-				Marshal.Release(intPtr);
+				IntPtr unk = Marshal.GetIUnknownForObject(pres);
+				Adapter.Instance.Remote.PresentationCloseFinal(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -235,9 +235,9 @@ namespace JalvoRio.PowerPointAddIn
 				{
 					Presenting = true
 				});
-				IntPtr intPtr = Marshal.GetIUnknownForObject(wn);
-				Adapter.Instance.Remote.Begin(intPtr);
-				Marshal.Release(intPtr);
+				IntPtr unk = Marshal.GetIUnknownForObject(wn);
+				Adapter.Instance.Remote.Begin(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -253,10 +253,10 @@ namespace JalvoRio.PowerPointAddIn
 				{
 					Presenting = false
 				});
-				IntPtr intPtr = Marshal.GetIUnknownForObject(pres);
+				IntPtr unk = Marshal.GetIUnknownForObject(pres);
 				// The second argument is always false on this path.
-				Adapter.Instance.Remote.End(intPtr, false);
-				Marshal.Release(intPtr);
+				Adapter.Instance.Remote.End(unk, false);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -268,9 +268,9 @@ namespace JalvoRio.PowerPointAddIn
 		{
 			try
 			{
-				IntPtr intPtr = Marshal.GetIUnknownForObject(wn);
-				Adapter.Instance.Remote.Next(intPtr);
-				Marshal.Release(intPtr);
+				IntPtr unk = Marshal.GetIUnknownForObject(wn);
+				Adapter.Instance.Remote.Next(unk);
+				Marshal.Release(unk);
 			}
 			catch (Exception ex)
 			{
@@ -281,19 +281,19 @@ namespace JalvoRio.PowerPointAddIn
 		private void setupAdaptee()
 		{
 			Trace.TraceInformation("Setup adaptee");
-			IntPtr intPtr = Marshal.GetIUnknownForObject(Globals.ThisAddIn.Application);
-			IntPtr intPtr2 = Marshal.GetIUnknownForObject(this);
-			IntPtr intPtr3 = Marshal.GetIUnknownForObject(Ribbon.Instance);
+			IntPtr applicationUnk = Marshal.GetIUnknownForObject(Globals.ThisAddIn.Application);
+			IntPtr addInUnk = Marshal.GetIUnknownForObject(this);
+			IntPtr ribbonUnk = Marshal.GetIUnknownForObject(Ribbon.Instance);
 			// The order is Setup, then proxy settings, then Startup. The component gets its host
 			// references and network settings before it starts working with the application.
-			Adapter.Instance.Remote.Setup(intPtr2, intPtr3);
+			Adapter.Instance.Remote.Setup(addInUnk, ribbonUnk);
 			Adapter.Instance.Remote.SetProxy(Properties.Settings.Default.proxy_host, Properties.Settings.Default.proxy_port, Properties.Settings.Default.proxy_username, Properties.Settings.Default.proxy_password);
-			Adapter.Instance.Remote.Startup(intPtr);
+			Adapter.Instance.Remote.Startup(applicationUnk);
 			// GetIUnknownForObject added a reference to each pointer. These releases balance those
 			// references once the remote calls have returned.
-			Marshal.Release(intPtr);
-			Marshal.Release(intPtr2);
-			Marshal.Release(intPtr3);
+			Marshal.Release(applicationUnk);
+			Marshal.Release(addInUnk);
+			Marshal.Release(ribbonUnk);
 		}
 
 		private void ReloadBinaries(object o, EventArgs a)
@@ -347,14 +347,14 @@ namespace JalvoRio.PowerPointAddIn
 			base.Shutdown += new EventHandler(ThisAddIn_Shutdown);
 		}
 
-		private static void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs ex)
+		private static void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
 		{
 			// Marking the exception observed keeps .NET 4.0 from escalating it to a process crash
 			// when the faulted task is finalized.
-			ex.SetObserved();
+			e.SetObserved();
 			// Each inner exception of the aggregate is reported on its own, so one faulted task
 			// can produce several reports.
-			ex.Exception.InnerExceptions.ToList().ForEach(delegate (Exception innerEx)
+			e.Exception.InnerExceptions.ToList().ForEach(delegate (Exception innerEx)
 			{
 				GardaTro.HandleUnexpectedException(innerEx, null);
 			});
