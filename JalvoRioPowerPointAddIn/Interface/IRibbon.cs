@@ -12,7 +12,7 @@ namespace JalvoRio.Interface
     void Set(String key, Boolean val);
     void Set(String key, Boolean val, Boolean invalidate);
     void Set(String key, Bitmap val);
-    void Set(String key, Action predicate);
+    void Set(String key, Action action);
     void Update();
   }
 }

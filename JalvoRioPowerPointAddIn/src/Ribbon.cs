@@ -102,8 +102,8 @@ namespace JalvoRio.PowerPointAddIn
           if (autoUpdateNotSet) {
             // If this returns true, the download dialog follows; otherwise the button goes back to
             // an enabled "Update".
-            bool skipped = AutoUpdaterDotNET.AutoUpdater.Instance().ShowAutoUpdateDialog();
-            if (skipped) {
+            bool downloadNow = AutoUpdaterDotNET.AutoUpdater.Instance().ShowAutoUpdateDialog();
+            if (downloadNow) {
               AutoUpdaterDotNET.AutoUpdater.Instance().ShowDownloadDialog();
             } else {
               Ribbon.Instance.Set("#update.enabled", true);
@@ -132,9 +132,9 @@ namespace JalvoRio.PowerPointAddIn
     {
       try
       {
-        Action predicate;
-        Instance.Get(control.Id          + "?onclick", out predicate);
-        if (predicate != null) { predicate(); }
+        Action action;
+        Instance.Get(control.Id          + "?onclick", out action);
+        if (action != null) { action(); }
       }
       catch (Exception ex) {
         Trace.TraceError("OnAction for control {0}: {1}", control.Id, ex.Message);
@@ -149,7 +149,7 @@ namespace JalvoRio.PowerPointAddIn
         // For an unset image, Get constructs a Bitmap from an empty path, which throws, so the
         // settings icon below is used.
         Instance.Get(control.Id          + "!image", out image);
-        if (image != null) { return OleConverter.ImageToPictureDisp((Bitmap) image); }
+        if (image != null) { return OleConverter.ImageToPictureDisp(image); }
       }
       catch (Exception ex) {
         Trace.TraceError("GetImage for control {0}: {1}", control.Id, ex.Message);
@@ -216,13 +216,13 @@ namespace JalvoRio.PowerPointAddIn
     }
 
     /// <summary>
-    /// x counts dot-separated parts from the end: for "#update.label", 0 gives "label" and 1 gives
+    /// index counts dot-separated parts from the end: for "#update.label", 0 gives "label" and 1 gives
     /// "#update". A key with no dot has no part at index 1.
     /// </summary>
-    private String getKeyAtReverseIndex(String key, int x) {
+    private String getKeyAtReverseIndex(String key, int index) {
       if (validKey(key)) {
         String[] sKeys = key.Split('.');
-        return sKeys[sKeys.Length - 1 - x];
+        return sKeys[sKeys.Length - 1 - index];
       }
       return "";
     }
@@ -310,7 +310,7 @@ namespace JalvoRio.PowerPointAddIn
     public void Set (String key, String val) {
       // Last write wins: the update delegate ignores the old value. Only this control is
       // invalidated, so Office re-queries just its callbacks.
-      binding.AddOrUpdate(getIdFromKey(key) + "!" + getTypeFromKey(key), val, (k,v) => { v = val; return val; });
+      binding.AddOrUpdate(getIdFromKey(key) + "!" + getTypeFromKey(key), val, (k, v) => val);
       if (RibbonUI != null) { RibbonUI.InvalidateControl(getIdFromKey(key)); }
     }
     public void Set(String key, Boolean val) { Set(key, val, true);}
@@ -318,7 +318,7 @@ namespace JalvoRio.PowerPointAddIn
     /// Passing false skips the refresh, so several changes can be applied before one Update call.
     /// </summary>
     public void Set(String key, Boolean val, Boolean invalidate) {
-      binding.AddOrUpdate(getIdFromKey(key)+ "!" + getTypeFromKey(key), val, (k, v) => { v = val; return v; });
+      binding.AddOrUpdate(getIdFromKey(key)+ "!" + getTypeFromKey(key), val, (k, v) => val);
       if(invalidate && RibbonUI != null) { RibbonUI.InvalidateControl(getIdFromKey(key)); }
     }
     public void Set (String key, Bitmap val) {
@@ -328,20 +328,20 @@ namespace JalvoRio.PowerPointAddIn
         return;
       }
       setImageLifetimeServiceSponsor(val);
-      binding.AddOrUpdate(getIdFromKey(key)+ "!" + getFunctionFromKey(key), val, (k, v) => { v = val; return val; });
+      binding.AddOrUpdate(getIdFromKey(key)+ "!" + getFunctionFromKey(key), val, (k, v) => val);
       if (RibbonUI != null) {
         RibbonUI.InvalidateControl(getIdFromKey(key)); }
     }
-    public void Set(String key, Action predicate)
+    public void Set(String key, Action action)
     {
-      if (predicate == null)
+      if (action == null)
       {
         Trace.TraceError("Ribbon:Set:Action {0} invalid", key);
         return;
       }
       // Actions use the '?' separator so they never collide with '!' values. No invalidation
       // happens because actions are not drawn.
-      binding.AddOrUpdate(getIdFromKey(key)+ "?" + getFunctionFromKey(key), predicate, (k, v) => { v = predicate; return predicate; });
+      binding.AddOrUpdate(getIdFromKey(key)+ "?" + getFunctionFromKey(key), action, (k, v) => action);
     }
 
     public void Get (String key, out String val) {
@@ -373,12 +373,12 @@ namespace JalvoRio.PowerPointAddIn
         Trace.TraceError("Bitmap:{0} is not in map", key);
       }
     }
-    public void Get (String key, out Action predicate) {
+    public void Get (String key, out Action action) {
       Object result;
       if (Instance.binding.TryGetValue(key, out result)) {
-        predicate = (Action)result;
+        action = (Action)result;
       } else {
-        predicate = () => { };
+        action = () => { };
         Trace.TraceError("Action:{0} is not in map", key);
       }
     }
