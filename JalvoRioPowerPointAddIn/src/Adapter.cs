@@ -35,13 +35,13 @@ namespace JalvoRio.PowerPointAddIn
     /// </summary>
     private String findAdaptee() {
       RegistryKey registry = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
-      RegistryKey regSubKey = (RegistryKey)registry.OpenSubKey(subKey, false);
+      RegistryKey regSubKey = registry.OpenSubKey(subKey, false);
       String addOnPath = "";
       if (regSubKey != null) {
         addOnPath = (String) regSubKey.GetValue(installDirKey); regSubKey.Close(); }
 
       registry = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-      regSubKey = (RegistryKey) registry.OpenSubKey(subKey, false);
+      regSubKey = registry.OpenSubKey(subKey, false);
       if (regSubKey != null) {
         String adapterPath = (String)regSubKey.GetValue(installDirKey);
         addOnPath = !String.IsNullOrEmpty(adapterPath) ? adapterPath : addOnPath;
@@ -108,9 +108,8 @@ namespace JalvoRio.PowerPointAddIn
 
     public void Load ()
     {
-      String dLL = findAdaptee ();
-      InstallPath = dLL;
-      loadAdaptee (dLL, "JalvoRio.PowerPointAdaptee.dll.config");
+      InstallPath = findAdaptee ();
+      loadAdaptee (InstallPath, "JalvoRio.PowerPointAdaptee.dll.config");
 
       System.Diagnostics.Trace.Close ();
     }
