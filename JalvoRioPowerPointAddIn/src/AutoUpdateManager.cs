@@ -15,8 +15,8 @@ namespace JalvoRio.PowerPointAddIn
   public class AutoUpdateManager
   {
 
-    private static string autoUpdateString = "AutoUpdate";
-    private static string disableAutoUpdateSubKeyName = "DisableUpdate";
+    private static string autoUpdateValueName = "AutoUpdate";
+    private static string disableAutoUpdateValueName = "DisableUpdate";
 
     private Timer autoUpdateTimer;
     private Dispatcher mainThreadDispatcher { get; set; }
@@ -130,7 +130,7 @@ namespace JalvoRio.PowerPointAddIn
         if (subKey != null) {
           // A missing key or value counts as not disabled. A value that is not an int makes the
           // cast throw.
-          return ((int)subKey.GetValue(disableAutoUpdateSubKeyName, 0)) == 1;
+          return ((int)subKey.GetValue(disableAutoUpdateValueName, 0)) == 1;
         }
       }
       //For now we'll push through an update if we can't find the key.
@@ -151,7 +151,7 @@ namespace JalvoRio.PowerPointAddIn
       using (RegistryKey subKey = Util.AttemptToOpenSubkey(Registry.CurrentUser, Util.JalvoRioRegistrySubkey, true)) {
         if (subKey != null)
         {
-          return ((int)subKey.GetValue(autoUpdateString, -1)) == 1;
+          return ((int)subKey.GetValue(autoUpdateValueName, -1)) == 1;
         }
       }
       return false;
