@@ -724,9 +724,9 @@ namespace JalvoRio.Browsers
                 base.OnClosed(e);
                 this.hookKeyboardEvents(false);
             }
-            catch (System.InvalidOperationException z)
+            catch (System.InvalidOperationException ex)
             {
-                Trace.TraceError("Error while trying to close browser window: " + z.ToString());
+                Trace.TraceError("Error while trying to close browser window: " + ex.ToString());
             }
             // Nulled after close so that OnThreadFilterMessage returns early if it is still
             // called.
@@ -779,7 +779,7 @@ namespace JalvoRio.Browsers
                     (handler as RequestHandler).keyboardHandler = new KeyboardHandler();
                     ((KeyboardHandler)(handler as RequestHandler).keyboardHandler).Window = this;
 
-                    (model.Handler) = handler;
+                    model.Handler = handler;
 
                     var view = model.AtIndex(0) as ChromiumWebBrowser;
                     if (view == null)
