@@ -392,7 +392,7 @@ namespace JalvoRio.Browsers
             }
         }
 
-        private void webControl_HideControls(object sender, EventArgs e)
+        private void focusControlPanel_HideControls(object sender, EventArgs e)
         {
             this.unsetFocusableWindow();
         }
@@ -401,7 +401,7 @@ namespace JalvoRio.Browsers
         /// Pressing the security icon switches between Normal and Expanded. From Closed it goes to
         /// Normal.
         /// </summary>
-        private void webControl_ToggleExpandControls(object sender, EventArgs e)
+        private void focusControlPanel_ToggleExpandControls(object sender, EventArgs e)
         {
             if (this.controlPanelVisibility == ControlPanelVisibility.Normal)
             {
@@ -413,7 +413,7 @@ namespace JalvoRio.Browsers
             }
         }
 
-        private void webControl_OpenLearnMore(object sender, EventArgs e)
+        private void focusControlPanel_OpenLearnMore(object sender, EventArgs e)
         {
             PluginServer.OpenExternalBrowser(AppRoute.SecurityInformation, "");
         }
@@ -539,9 +539,9 @@ namespace JalvoRio.Browsers
                 this.listenersPresent = true;
                 this.FocusControlPanel.NextSlide += focusControlPanel_NextSlide;
                 this.FocusControlPanel.PreviousSlide += focusControlPanel_PreviousSlide;
-                this.FocusControlPanel.HideControls += webControl_HideControls;
-                this.FocusControlPanel.ToggleExpandControls += webControl_ToggleExpandControls;
-                this.FocusControlPanel.OpenLearnMore += webControl_OpenLearnMore;
+                this.FocusControlPanel.HideControls += focusControlPanel_HideControls;
+                this.FocusControlPanel.ToggleExpandControls += focusControlPanel_ToggleExpandControls;
+                this.FocusControlPanel.OpenLearnMore += focusControlPanel_OpenLearnMore;
             }
         }
 
@@ -552,9 +552,9 @@ namespace JalvoRio.Browsers
                 this.listenersPresent = false;
                 this.FocusControlPanel.NextSlide -= focusControlPanel_NextSlide;
                 this.FocusControlPanel.PreviousSlide -= focusControlPanel_PreviousSlide;
-                this.FocusControlPanel.HideControls -= webControl_HideControls;
-                this.FocusControlPanel.ToggleExpandControls -= webControl_ToggleExpandControls;
-                this.FocusControlPanel.OpenLearnMore -= webControl_OpenLearnMore;
+                this.FocusControlPanel.HideControls -= focusControlPanel_HideControls;
+                this.FocusControlPanel.ToggleExpandControls -= focusControlPanel_ToggleExpandControls;
+                this.FocusControlPanel.OpenLearnMore -= focusControlPanel_OpenLearnMore;
             }
         }
 
